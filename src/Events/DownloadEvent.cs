@@ -1,0 +1,8 @@
+namespace SharedFrontend.Events;
+
+/// <summary>
+/// Has no payload; the event type itself is the signal.
+/// </summary>
+public class DownloadEvent
+{
+}
