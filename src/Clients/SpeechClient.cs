@@ -20,7 +20,7 @@ public class SpeechClient : BaseClient, ISpeechClient
     public Task<ApiResponse<GenerateSpeechAuthTokenResponse>> GetAuthToken(string sessionId, CallApiOptions options = default)
     {
         return CallAPI(async () =>
-            await APIClient.CallApi<GenerateSpeechAuthTokenResponse>($"{ControllerEndpoint}/{sessionId}/speechAuthToken", method: HttpMethod.Post),
+            await APIClient.CallApi<GenerateSpeechAuthTokenResponse>($"{ControllerEndpoint}/{sessionId}/speechAuthToken", null, HttpMethod.Post),
             options.ShowErrorMessage
         );
     }

@@ -74,7 +74,7 @@ public class AIReplyAttentionCheckAnalysis : ComponentBase {
                     __builder4.CloseElement();
                     __builder4.CloseElement();
                 }));
-                __builder3.AddAttribute(23, "ItemTemplate", (RenderFragment<KeyValuePair<string, int>>)((item) => (__builder4) => {
+                __builder3.AddAttribute(23, "ChildContent", (RenderFragment<KeyValuePair<string, int>>)((item) => (__builder4) => {
                     __builder4.OpenComponent<ListItem>(24);
                     __builder4.AddAttribute(25, "ChildContent", (RenderFragment)((__builder5) => {
                         __builder5.OpenElement(26, "div");

@@ -71,8 +71,7 @@ public class FileUploadWidget : BaseComponent
             __builder2.OpenComponent<AsyncComponentWrapper<string>>(13);
             // Resolves the display URL of an already bound file; an empty string is returned when
             // there is none or the call fails.
-            __builder2.AddAttribute(14, "GetData", (Func<Task<string>>)GetInitialImageSrcAsync);
-            __builder2.AddAttribute(15, "ShowSpinner", true);
+            __builder2.AddAttribute(14, "GetAsync", (Func<Task<string>>)GetInitialImageSrcAsync);
             __builder2.AddAttribute(16, "ChildContent", (RenderFragment<string>)((context) => (__builder3) =>
             {
                 __builder3.OpenElement(17, "img");
@@ -99,7 +98,7 @@ public class FileUploadWidget : BaseComponent
             {
                 MaxBytesAllowedPerFile = MaxBytesAllowedPerFile
             }),
-            handleError: true
+            showErrorMessage: true
         );
 
         // The error is handled inside CallAPI, so a failure leaves the current file and preview
@@ -123,7 +122,7 @@ public class FileUploadWidget : BaseComponent
     {
         if (EngageFileId is null)
             return string.Empty;
-        var response = await CallAPI(async () => await FileClient.Display(EngageFileId), handleError: true);
+        var response = await CallAPI(async () => await FileClient.Display(EngageFileId), showErrorMessage: true);
 
         return response?.Success == true ? response.Response.Url : string.Empty;
     }

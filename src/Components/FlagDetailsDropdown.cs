@@ -241,7 +241,7 @@ public class FlagDetailsDropdown : BaseComponent
     private async Task<bool> TrySubmitFlag(string reason, string details)
     {
         var request = GetFlaggedMessageRequest(reason, details);
-        var result = await CallAPI(() => FlagClient.Flag(Model.MessageV2Id, request), handleError: true);
+        var result = await CallAPI(() => FlagClient.Flag(Model.MessageV2Id, request), showErrorMessage: true);
         
         if (result.Success)
         {

@@ -9,7 +9,6 @@ using Shared.API.Participant.Session;
 using Shared.Enums;
 using Shared.Extensions;
 using Shared.Extensions.Selectors;
-using Shared.Models;
 using Shared.ViewModels;
 using Shared.ViewModels.Message;
 using SharedFrontend.Enums;

@@ -13,7 +13,6 @@ using Shared.Enums;
 using Shared.Extensions;
 using Shared.ViewModels;
 using Shared.ViewModels.Message;
-using Shared.ViewModels.Session;
 using SharedFrontend.Clients;
 using SharedFrontend.Extensions;
 using SharedFrontend.InternalAPI;
