@@ -1,9 +1,13 @@
 using System.Net;
 using AntDesign;
+using Blazored.LocalStorage;
 using EventAggregator.Blazor;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Shared.Enums;
 using Shared.Extensions;
+using Shared.ViewModels;
+using Shared.ViewModels.Message;
 using SharedFrontend.Clients;
 using SharedFrontend.Extensions;
 using SharedFrontend.InternalAPI;
@@ -64,7 +68,9 @@ public abstract class LibraryContext : BunitContext
     protected LibraryContext()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
+        JSInterop.Setup<AntDesign.JsInterop.HtmlElement>("AntDesign.interop.domInfoHelper.getInfo", _ => true).SetResult(new AntDesign.JsInterop.HtmlElement());
         Services.AddAntDesign();
+        Services.AddBlazoredLocalStorage();
         Services.AddScoped<IEventAggregator, EventAggregator.Blazor.EventAggregator>();
         Services.AddSingleton<IClipboard>(ClipboardFake);
         Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
@@ -91,4 +97,20 @@ public abstract class LibraryContext : BunitContext
     {
         public Task<string> RequestAccessToken() => Task.FromResult(token());
     }
+}
+
+public static class Messages
+{
+    public static MessageV2ViewModel SystemMessage(string id, string text, ConversationPart part = ConversationPart.Question, params string[] options) => new()
+    {
+        MessageV2Id = id, Sender = Sender.System, Text = text, ConversationPart = part, ChoosableOptions = 1,
+        MessagePromptType = options.Length > 0 ? PromptType.Selection : PromptType.OpenEnded,
+        Options = options.Select((o, i) => new OptionViewModel { OptionId = $"{id}-o{i + 1}", Text = o }).ToList(),
+        FlagInfo = new() { Reasons = ["Inaccurate", "Other"] }
+    };
+
+    public static MessageV2ViewModel Participant(string id, string text, params OptionViewModel[] chosen) => new()
+    {
+        MessageV2Id = id, Sender = Sender.Participant, Text = text, Options = chosen.ToList()
+    };
 }
