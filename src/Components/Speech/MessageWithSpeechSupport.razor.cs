@@ -74,10 +74,10 @@ public class MessageWithSpeechSupport : BaseComponent, IAsyncDisposable
         !string.IsNullOrWhiteSpace(_textValue);
 
     /// <summary>
-    /// AiSpeaking counts as recording here, so during AI speech the pause dialog offers submit or
-    /// delete and the send button is enabled.
+    /// While the answer is being spoken or the silence after it is counted down, the pause dialog
+    /// offers submit or delete and the send button is enabled.
     /// </summary>
-    private bool IsRecording => _audioRecorderState is AudioRecorderState.Recording or AudioRecorderState.AiSpeaking;
+    private bool IsRecording => _audioRecorderState is AudioRecorderState.Recording or AudioRecorderState.SilenceDetected;
 
     private string ReplyTooltip =>
         Model.ConversationPart == ConversationPart.Info ? "Continue" : "Send message";
