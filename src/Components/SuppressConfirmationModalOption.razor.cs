@@ -39,8 +39,7 @@ public class SuppressConfirmationModalOption : ComponentBase
     /// <inheritdoc/>
     protected override void OnParametersSet()
     {
-        // OnParametersSet runs before OnInitializedAsync, so the key is ready for the initial
-        // read.
+        // The key that writes use; it follows Key.
         _localStorageKey = Constants.LocalStorageConstants.SuppressConfirmationModal(Key);
     }
 
@@ -48,8 +47,9 @@ public class SuppressConfirmationModalOption : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         // Reads the stored flag only once; an absent entry counts as unchecked, and a later Key
-        // change does not reload it.
-        _isChecked = await LocalStorage.GetItemOrDefaultAsync(_localStorageKey, false);
+        // change does not reload it. OnInitializedAsync runs before OnParametersSet, so the key is
+        // built here.
+        _isChecked = await LocalStorage.GetItemOrDefaultAsync(Constants.LocalStorageConstants.SuppressConfirmationModal(Key), false);
     }
 
     private async Task UpdateLocalStorage()

@@ -69,6 +69,7 @@ public abstract class LibraryContext : BunitContext
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
         JSInterop.Setup<AntDesign.JsInterop.HtmlElement>("AntDesign.interop.domInfoHelper.getInfo", _ => true).SetResult(new AntDesign.JsInterop.HtmlElement());
+        JSInterop.Setup<AntDesign.JsInterop.DomRect>("AntDesign.interop.domInfoHelper.getBoundingClientRect", _ => true).SetResult(new AntDesign.JsInterop.DomRect());
         Services.AddAntDesign();
         Services.AddBlazoredLocalStorage();
         Services.AddScoped<IEventAggregator, EventAggregator.Blazor.EventAggregator>();
