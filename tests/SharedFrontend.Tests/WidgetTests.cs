@@ -170,6 +170,18 @@ public class WidgetTests : LibraryContext
     }
 
     [Fact]
+    public void Copy_with_the_message_service_shows_the_message()
+    {
+        var messages = Render<AntDesign.Message>();
+        var copy = Render<CopyToClipboard>(p => p.Add(c => c.Value, "v").Add(c => c.UseMessageService, true));
+
+        copy.Find("button").Click();
+
+        messages.WaitForAssertion(() => Assert.Contains("Copied!", messages.Markup));
+        Assert.Null(TooltipShown(copy));
+    }
+
+    [Fact]
     public void A_failed_copy_says_to_try_again()
     {
         ClipboardFake.Fail = true;
