@@ -1,5 +1,8 @@
 using System.Net;
+using EventAggregator.Blazor;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
+using SharedFrontend.Events;
 using Microsoft.Extensions.DependencyInjection;
 using Shared.API;
 using Shared.API.Speech;
@@ -32,6 +35,35 @@ public class ClientTests : LibraryContext
         Assert.IsType<FlaggedMessageClient>(Services.GetRequiredService<IFlaggedMessageClient>());
         Assert.IsType<SpeechClient>(Services.GetRequiredService<ISpeechClient>());
         Assert.Same(Services.GetRequiredService<APIClient>(), Services.GetRequiredService<IAPIClient>());
+    }
+
+    private class TokenProvider(AccessTokenResult result) : IAccessTokenProvider
+    {
+        public ValueTask<AccessTokenResult> RequestAccessToken() => ValueTask.FromResult(result);
+        public ValueTask<AccessTokenResult> RequestAccessToken(AccessTokenRequestOptions options) => ValueTask.FromResult(result);
+    }
+
+    private class RenewalListener : IHandle<CannotRenewAccessTokenEvent>
+    {
+        public int Failures { get; private set; }
+        public Task HandleAsync(CannotRenewAccessTokenEvent message) { Failures++; return Task.CompletedTask; }
+    }
+
+    [Fact]
+    public async Task Admin_token_getter_hands_on_the_signed_in_token_or_reports_it_cannot_renew()
+    {
+        var aggregator = Services.GetRequiredService<IEventAggregator>();
+        var listener = new RenewalListener();
+        aggregator.Subscribe(listener);
+        var signedIn = new AccessTokenGetter(new TokenProvider(new AccessTokenResult(AccessTokenResultStatus.Success,
+            new AccessToken { Value = "user-token", Expires = DateTimeOffset.UtcNow.AddHours(1) }, null, null)), aggregator);
+        var expired = new AccessTokenGetter(new TokenProvider(new AccessTokenResult(AccessTokenResultStatus.RequiresRedirect,
+            null!, "login", new InteractiveRequestOptions { Interaction = InteractionType.GetToken, ReturnUrl = "/" })), aggregator);
+
+        Assert.Equal("user-token", await signedIn.RequestAccessToken());
+        Assert.Equal(0, listener.Failures);
+        Assert.Equal("", await expired.RequestAccessToken());
+        Assert.Equal(1, listener.Failures);
     }
 
     [Fact]
