@@ -59,14 +59,8 @@ public class APIClient : IAPIClient
     public async Task<IAsyncEnumerable<IResponseBlock>> CallApiStream(string url, object obj, HttpMethod httpMethod)
     {
         var options = SerializationSettings.JsonSerializerOptions;
-        var response = await PerformCall<Stream>(new APIRequest
-        {
-            Url = url,
-            HttpMethod = httpMethod,
-            Content = obj is null ? null : JsonContent.Create(obj, obj.GetType(), options: options),
-            JsonSerializerOptions = options
-        });
-        return JsonSerializer.DeserializeAsyncEnumerable<IResponseBlock>(response.Result!, options)
+        var stream = await CallApi<Stream>(url, obj, httpMethod, true, options);
+        return JsonSerializer.DeserializeAsyncEnumerable<IResponseBlock>(stream, options)
             .Where(block => block is not null)
             .Select(block => block!);
     }

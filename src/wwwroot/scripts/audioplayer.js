@@ -59,14 +59,17 @@ export function createAudioPlayer({ dotnetHelper, endCallback }) {
     }
   }
 
+  // Goes on with the current prompt: its audio where it has some, else the text spoken anew.
+  function resume() {
+    stopped = false;
+    if (audio) return audio.play();
+    if (lastText) speakLocally(lastText);
+  }
+
   const escapeXml = text => text.replace(/[<>&'"]/g, c => ({ '<': '&lt;', '>': '&gt;', '&': '&amp;', "'": '&apos;', '"': '&quot;' }[c]));
 
   return {
-    play() {
-      stopped = false;
-      if (audio) return audio.play();
-      if (lastText) speakLocally(lastText);
-    },
+    play: resume,
 
     playAudioFromText({ text }) {
       reset();
@@ -110,11 +113,7 @@ export function createAudioPlayer({ dotnetHelper, endCallback }) {
       window.speechSynthesis?.cancel();
     },
 
-    resumeAudio() {
-      stopped = false;
-      if (audio) return audio.play();
-      if (lastText) speakLocally(lastText);
-    },
+    resumeAudio: resume,
 
     // True when the prompt is here to play again from its start; false when it has to be fetched anew.
     async resumeAudioFromBeginning() {
