@@ -201,6 +201,7 @@ public class BaseComponent : ComponentBase, IDisposable
         {
             if (clientHttpException.ResponseBody.TryParseJson(out JsonDocument? json))
             {
+                using var _ = json;
                 // Accept both "Message" and "message" casing from the response body.
                 if (json!.RootElement.TryGetProperty("Message", out JsonElement messageElement) ||
                     json.RootElement.TryGetProperty("Message".ToLower(), out messageElement))
@@ -233,8 +234,9 @@ public class BaseComponent : ComponentBase, IDisposable
         else if (e is RequestValidationException validationException)
         {
             // All validation messages from every field are flattened into one message, one per
-            // line.
-            message = validationException.ValidationErrorsResponse.Errors.Values.SelectMany(x => x).ToList().ToDelimitedString("\n");
+            // line; without errors the generic text stands.
+            message = validationException.ValidationErrorsResponse?.Errors?.Values.SelectMany(x => x).ToList().ToDelimitedString("\n")
+                ?? "We had trouble completing this request - please try again. If the problem persists, please contact support.";
         }
         else if (e is HttpRequestException httpRequestException)
         {

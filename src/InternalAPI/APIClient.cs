@@ -134,6 +134,7 @@ public class APIClient : IAPIClient
 
         if (body.TryParseJson(out var document) && document!.RootElement.ValueKind == JsonValueKind.Object)
         {
+            using var _ = document;
             var validationErrors = document.RootElement.Deserialize<ValidationErrorsResponse>(options);
             if (validationErrors?.Errors is not null)
                 return new RequestValidationException(validationErrors);

@@ -7,6 +7,7 @@ using Shared.API;
 using Shared.API.Participant.Session.ResponseBlocks;
 using Shared.Constants;
 using Shared.Extensions;
+using System.Text.Json;
 using SharedFrontend.Events;
 using SharedFrontend.Extensions;
 
@@ -92,8 +93,10 @@ public abstract class BaseClient
 
   private ApiResponse<T> HandleRequestValidationException<T>(RequestValidationException exception)
   {
-    // Flattens every field's errors into one message, one error per line.
-    var errorMessage = exception.ValidationErrorsResponse.Errors.Values.SelectMany(x => x).ToDelimitedString("\n");
+    // Flattens every field's errors into one message, one error per line; without errors the
+    // generic message stands.
+    var errorMessage = exception.ValidationErrorsResponse?.Errors?.Values.SelectMany(x => x).ToDelimitedString("\n")
+      ?? "We had trouble completing this request - please try again. If the problem persists, please contact support.";
 
     return CreateErrorResponse<T>(errorMessage);
   }
@@ -119,12 +122,13 @@ public abstract class BaseClient
   {
     if (!responseBody.TryParseJson(out var document)) return null;
     if (document == null) return null;
+    using var _ = document;
 
     // Tries "Message" and then "message", since TryGetProperty matches names case-sensitively.
     if ((document.RootElement.TryGetProperty("Message", out var messageProperty)) ||
         (document.RootElement.TryGetProperty("Message".ToLower(), out messageProperty)))
     {
-      return messageProperty.GetString();
+      return messageProperty.ValueKind == JsonValueKind.String ? messageProperty.GetString() : null;
     }
 
     return null;

@@ -8,7 +8,7 @@ public class RequestValidationException : HttpRequestException
   }
 
   /// <summary>
-  /// Nullable, yet BaseClient dereferences it and its Errors without checks.
+  /// Nullable, as are its Errors; the clients then fall back to the generic message.
   /// </summary>
   public ValidationErrorsResponse? ValidationErrorsResponse { get; }
 }

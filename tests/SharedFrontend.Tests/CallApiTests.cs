@@ -29,6 +29,14 @@ public class CallApiTests : LibraryContext
         public Task HandleAsync(AccessToPrivateBetaEvent message) { Events.Add(message.HasAccess); return Task.CompletedTask; }
     }
 
+    /// <summary>
+    /// A client of an app that calls the API through BaseClient.
+    /// </summary>
+    private class CallingClient(IServiceProvider services) : BaseClient(services)
+    {
+        public Task<ApiResponse<T>> Call<T>(Func<Task<T>> action) => CallAPI(action);
+    }
+
     private ISpeechClient Speech => Services.GetRequiredService<ISpeechClient>();
 
     [Fact]
@@ -85,6 +93,16 @@ public class CallApiTests : LibraryContext
         Assert.Null(nothing.ErrorMessage);
         Assert.Equal((true, "value"), (ok.Success, ok.Response));
         notifications.WaitForAssertion(() => Assert.Contains("Plain text failure", notifications.Markup));
+    }
+
+    [Fact]
+    public async Task A_validation_failure_without_errors_gives_the_generic_message()
+    {
+        var component = Render<CallingComponent>().Instance;
+        Task<string> Fail() => throw new RequestValidationException(new ValidationErrorsResponse());
+
+        Assert.Equal(Generic, (await new CallingClient(Services).Call(Fail)).ErrorMessage);
+        Assert.Equal(Generic, (await component.Call(Fail)).ErrorMessage);
     }
 
     [Fact]
