@@ -42,7 +42,8 @@ public class FileClient : BaseClient, IFileClient
                     {
                         Headers =
                         {
-                            ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(file.ContentType)
+                            // The browser gives no type for an unknown kind of file; it goes up as bytes.
+                            ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(string.IsNullOrEmpty(file.ContentType) ? "application/octet-stream" : file.ContentType)
                         }
                     };
 

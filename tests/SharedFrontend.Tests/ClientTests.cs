@@ -70,13 +70,15 @@ public class ClientTests : LibraryContext
     public async Task Upload_sends_the_readable_files_and_skips_the_others()
     {
         Api.Answer(HttpStatusCode.OK, """{"files":[{"engageFileId":"f1"}]}""");
-        var files = new[] { new FakeBrowserFile("good.png", [1, 2]), new FakeBrowserFile("broken.png", null), new FakeBrowserFile("big.png", new byte[10]) };
+        var files = new[] { new FakeBrowserFile("good.png", [1, 2]), new FakeBrowserFile("broken.png", null), new FakeBrowserFile("big.png", new byte[10]),
+            new FakeBrowserFile("notes.qqq", [3], contentType: "") };
 
         var response = await Services.GetRequiredService<IFileClient>().Upload(files, new FileUploadSettings { MaxBytesAllowedPerFile = 5 });
 
         var (request, body) = Api.Requests.Single();
         Assert.Equal("http://api.test/api/file/Upload", request.RequestUri!.ToString());
         Assert.Contains("good.png", body);
+        Assert.Contains("notes.qqq", body);
         Assert.DoesNotContain("broken.png", body);
         Assert.DoesNotContain("big.png", body);
         Assert.Equal("f1", response.Files.Single().EngageFileId);
