@@ -108,10 +108,10 @@ public abstract class PaginatedQueryParameterComponent : BaseComponent, IDisposa
   private void HandlePaginationChange(int page, int pageSize) {
     Logger.LogInformation($"{nameof(HandlePaginationChange)}({nameof(page)}: {page}, {nameof(pageSize)}: {pageSize})");
 
-    //If a page size parameter was already supplied, re-set back to first page whenever the page size changes so that we don't
+    //Re-set back to first page whenever the page size (supplied or the default) changes so that we don't
     //end up on a page where there are no results (i.e. we were on, say, page 2/5 with a size of 10, but then increase it
     //to 30. At that point, there are only 3 pages so page 2 would display no results).
-    if (PageSizeQueryStringParameter is not null && pageSize != PageSizeQueryStringParameter) {
+    if (pageSize != PageSize) {
       page = 1;
     }
 
@@ -150,7 +150,12 @@ public abstract class PaginatedQueryParameterComponent : BaseComponent, IDisposa
     _locationHandlerDisposable?.Dispose();
   }
 
+  /// <summary>
+  /// The renderer calls only this when a component has both dispose methods, so the base
+  /// unsubscription runs here too.
+  /// </summary>
   public ValueTask DisposeAsync() {
+    base.Dispose();
     NavigationManager.LocationChanged -= OnLocationChanged;
     _locationHandlerDisposable?.Dispose();
     return ValueTask.CompletedTask;

@@ -38,17 +38,22 @@ public class PageToolsTests : LibraryContext
     }
 
     [Fact]
-    public void Leaving_the_page_or_keeping_the_query_reports_no_change()
+    public async Task Leaving_the_page_keeping_the_query_or_removing_the_page_reports_no_change()
     {
         var navigation = Services.GetRequiredService<NavigationManager>();
         navigation.NavigateTo("/sessions?page=1&size=10&sort=name");
         var page = Render<SessionsPage>();
+        var events = page.Instance.Events;
 
         navigation.NavigateTo("/sessions?size=10&page=1&sort=date");
         navigation.NavigateTo("/projects?page=4");
 
-        Assert.DoesNotContain("query changed", page.Instance.Events[..1]);
-        Assert.Equal(["location page=1 size=10", "query changed"], page.Instance.Events);
+        Assert.DoesNotContain("query changed", events[..1]);
+        Assert.Equal(["location page=1 size=10", "query changed"], events);
+
+        await DisposeComponentsAsync();
+        navigation.NavigateTo("/sessions?page=2");
+        Assert.Equal(["location page=1 size=10", "query changed"], events);
     }
 
     [Fact]
