@@ -31,7 +31,8 @@ public class AutoRefresh : ComponentBase, IDisposable
 
     protected override void OnInitialized()
     {
-        _timer = new Timer(Interval.TotalMilliseconds);
+        // OnParametersSet sets the interval next, and leaves the timer off for a zero Interval.
+        _timer = new Timer();
         _timer.Elapsed += Update;
         _timer.Start();
     }
@@ -40,7 +41,8 @@ public class AutoRefresh : ComponentBase, IDisposable
     {
         base.OnParametersSet();
 
-        _timer.Interval = Interval.TotalMilliseconds;
+        if (Interval.TotalMilliseconds > 0)
+            _timer.Interval = Interval.TotalMilliseconds;
         // Re-applied on every parameter update, so a new positive Interval re-enables a stopped
         // timer.
         _timer.Enabled = Interval.TotalMilliseconds > 0;

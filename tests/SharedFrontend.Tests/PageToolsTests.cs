@@ -191,5 +191,13 @@ public class PageToolsTests : LibraryContext
         var before = ticks;
         Assert.True(SpinWait.SpinUntil(() => ticks >= before + 3, TimeSpan.FromSeconds(5)));
         Assert.Equal($"ticks {before}", still.Markup);
+
+        // No Interval leaves the timer off until one is given.
+        var offTicks = 0;
+        var off = Render<AutoRefresh>(p => p.Add(c => c.IntervalReached, () => offTicks++));
+        Thread.Sleep(250);
+        Assert.Equal(0, offTicks);
+        off.Render(p => p.Add(c => c.Interval, TimeSpan.FromMilliseconds(20)));
+        Assert.True(SpinWait.SpinUntil(() => offTicks > 0, TimeSpan.FromSeconds(5)));
     }
 }
