@@ -89,19 +89,19 @@ public class FileInputWidget : ComponentBase
                 __builder2.AddContent(14, ErrorMessage);
                 __builder2.CloseElement();
             }
-            else if (File is not null)
+            else if (_file is not null)
             {
                 __builder2.OpenElement(15, "div");
                 __builder2.AddAttribute(16, "class", "mb-2");
                 __builder2.AddMarkupContent(17, "\n                uploaded ");
                 __builder2.OpenElement(18, "span");
                 __builder2.AddAttribute(19, "class", "font-bold");
-                __builder2.AddContent(20, File.Name);
+                __builder2.AddContent(20, _file.Name);
                 __builder2.CloseElement();
                 __builder2.AddContent(21, " ");
                 __builder2.OpenElement(22, "span");
                 // Formats the size as a whole number with a unit chosen by Humanizer.
-                __builder2.AddContent(23, ByteSize.FromBytes(File.Size).ToString("0"));
+                __builder2.AddContent(23, ByteSize.FromBytes(_file.Size).ToString("0"));
                 __builder2.CloseElement();
                 __builder2.CloseElement();
             }

@@ -92,9 +92,11 @@ public class FileUploadWidget : BaseComponent
 
     private async Task UploadFileAsync(IBrowserFile? file)
     {
-        // The widget passes null when the selection was empty; the null-forgiving operator does
-        // not guard against that.
-        var response = await CallAPI(() => FileClient.Upload(new[] { file! }, new FileUploadSettings
+        // The widget passes null when the selection was empty, as when the file dialog is
+        // cancelled: there is nothing to upload then.
+        if (file is null)
+            return;
+        var response = await CallAPI(() => FileClient.Upload(new[] { file }, new FileUploadSettings
             {
                 MaxBytesAllowedPerFile = MaxBytesAllowedPerFile
             }),
