@@ -10,6 +10,7 @@ namespace SharedFrontend.Components;
 public partial class MessageActionBar: BaseComponent
 {
     private bool _drawerIsVisible;
+    private bool _flagging;
 
     [Inject]
     private IFlaggedMessageClient FlaggedMessageClient { get; set; } = default!;
@@ -36,15 +37,18 @@ public partial class MessageActionBar: BaseComponent
 
     
     /// <summary>
-    /// Flagging happens at most once; later clicks do nothing. On success a local flag is added so
-    /// the icon and tooltip update without a reload, and the details dropdown opens.
+    /// Flagging happens at most once; later clicks, also those while the request is under way, do
+    /// nothing. On success a local flag is added so the icon and tooltip update without a reload,
+    /// and the details dropdown opens.
     /// </summary>
     private async void HandleFlagClicked()
     {
-        if (HasRelevantFlag == false)
+        if (HasRelevantFlag == false && !_flagging)
         {
+            _flagging = true;
             var request = FlagUtilities.GenerateRequest(Model, null, null);
             var flagMessageResponse = await CallAPI(()=> FlaggedMessageClient.Flag(Model.MessageV2Id, request));
+            _flagging = false;
 
             if (flagMessageResponse.Success)
             {
