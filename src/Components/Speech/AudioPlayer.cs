@@ -10,6 +10,7 @@ public class AudioPlayer : IAsyncDisposable
 {
     private IJSRuntime _jsRuntime;
     private IJSObjectReference _audioPlayerInstance;
+    private IJSObjectReference? _module;
 
     public AudioPlayer(IJSRuntime jsRuntime)
     {
@@ -23,8 +24,9 @@ public class AudioPlayer : IAsyncDisposable
 
     public async Task InitializeAudioPlayerAsync(object options)
     {
-        // Imports the script module, then asks it to create a player with the given options.
-        _audioPlayerInstance = await (await _jsRuntime
+        // Imports the script module, kept until disposal, then asks it to create a player with the
+        // given options.
+        _audioPlayerInstance = await (_module = await _jsRuntime
             .InvokeAsync<IJSObjectReference>("import", "./_content/SharedFrontend/scripts/audioplayer.js"))
             .InvokeAsync<IJSObjectReference>("createAudioPlayer", options);
     }
@@ -69,7 +71,7 @@ public class AudioPlayer : IAsyncDisposable
 
     /// <summary>
     /// Disposal may run before initialization or after the browser connection is gone, so a missing
-    /// instance is skipped and errors are swallowed.
+    /// instance or module is skipped and errors are swallowed.
     /// </summary>
     public async ValueTask DisposeAsync()
     {
@@ -78,6 +80,10 @@ public class AudioPlayer : IAsyncDisposable
             if (_audioPlayerInstance is not null)
             {
                 await _audioPlayerInstance.DisposeAsync();
+            }
+            if (_module is not null)
+            {
+                await _module.DisposeAsync();
             }
         }
         catch

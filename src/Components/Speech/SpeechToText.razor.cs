@@ -60,6 +60,7 @@ namespace SharedFrontend.Components.Speech
         /// </summary>
         private IJSObjectReference _audioRecorder = null!;
         private IJSObjectReference? _module;
+        private DotNetObjectReference<SpeechToText>? _dotNetReference;
         private string _id = Guid.NewGuid().ToString();
         private byte[] _audio = Array.Empty<byte>();
         private int _countdown;
@@ -101,16 +102,20 @@ namespace SharedFrontend.Components.Speech
 
         /// <summary>
         /// Imports the module once and caches it. Each call creates a new recorder object and hands
-        /// the script a reference back to this component.
+        /// the script a new reference back to this component; the previous take's recorder and
+        /// reference are released first, so the old recorder can no longer call back.
         /// </summary>
         public async Task StartRecording(bool autoStop = false)
         {
 
             _module ??= await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SharedFrontend/scripts/speechtotext.js");
 
+            if (_audioRecorder != null)
+                await _audioRecorder.DisposeAsync();
+            _dotNetReference?.Dispose();
             _audioRecorder = await _module.InvokeAsync<IJSObjectReference>(
                 "createAudioRecorder",
-                DotNetObjectReference.Create(this));
+                _dotNetReference = DotNetObjectReference.Create(this));
 
             try
             {
@@ -257,13 +262,20 @@ namespace SharedFrontend.Components.Speech
         }
 
         /// <summary>
-        /// Only the recorder is disposed here.
+        /// Stops a take still listening, then releases the recorder, the reference the script
+        /// calls back through, and the module.
         /// </summary>
         public async ValueTask DisposeAsync()
         {
             if(_audioRecorder != null)
             {
+                await _audioRecorder.InvokeVoidAsync("resetRecorder");
                 await _audioRecorder.DisposeAsync();
+            }
+            _dotNetReference?.Dispose();
+            if (_module != null)
+            {
+                await _module.DisposeAsync();
             }
         }
     }
