@@ -120,22 +120,34 @@ public class DownloadButton<TItem> : BaseComponent, IHandle<DownloadEvent>, IDis
         // numGroupsOf100 is total / 1000 + 1, so it is at least 1 and the division cannot be by
         // zero; with 2500 items it is 3 and each chunk adds 33%.
         var percentageIncreasePerChunk = 100 / numGroupsOf100;
-        await foreach (var chunk in HubConnection!.StreamAsync<DownloadChunk>(MethodName, Request, _cts.Token))
+        try
         {
-            // Chunk numbers beyond the slots allocated from TotalItemCount are dropped without
-            // counting toward progress, so the server and this count must agree on the 1000-item
-            // chunking.
-            if (chunk.ChunkNumber < chunks.Length)
+            await foreach (var chunk in HubConnection!.StreamAsync<DownloadChunk>(MethodName, Request, _cts.Token))
             {
-                chunks[chunk.ChunkNumber] = chunk.Data;
-                // Integer division leaves a remainder (3 chunks give 99%), and the clamp keeps
-                // over-counting from showing more than 100%.
-                _downloadPercentageComplete = Math.Min(_downloadPercentageComplete + percentageIncreasePerChunk, 100);
-            }
+                // Chunk numbers beyond the slots allocated from TotalItemCount are dropped without
+                // counting toward progress, so the server and this count must agree on the 1000-item
+                // chunking.
+                if (chunk.ChunkNumber < chunks.Length)
+                {
+                    chunks[chunk.ChunkNumber] = chunk.Data;
+                    // Integer division leaves a remainder (3 chunks give 99%), and the clamp keeps
+                    // over-counting from showing more than 100%.
+                    _downloadPercentageComplete = Math.Min(_downloadPercentageComplete + percentageIncreasePerChunk, 100);
+                }
 
-            // The stream continues on a non-render context, so the progress repaint is marshalled
-            // back through InvokeAsync.
+                // The stream continues on a non-render context, so the progress repaint is marshalled
+                // back through InvokeAsync.
+                await InvokeAsync(StateHasChanged);
+            }
+        }
+        catch
+        {
+            // A failed or cancelled stream leaves the button ready for another try, and the
+            // failure goes on to the caller.
+            _downloading = false;
+            _downloadPercentageComplete = 0;
             await InvokeAsync(StateHasChanged);
+            throw;
         }
 
         // Slots that never received a chunk are null and count as zero length, so missing chunks
@@ -176,14 +188,26 @@ public class DownloadButton<TItem> : BaseComponent, IHandle<DownloadEvent>, IDis
     {
         _downloading = true;
         var chunks = new byte[20][];
-        await foreach (var chunk in HubConnection!.StreamAsync<DownloadChunk>(MethodName, Request, _cts.Token))
+        try
         {
-            // Every chunk overwrites slot zero, so only the last chunk received ends up in the
-            // document.
-            chunks[0] = chunk.Data;
-            // Progress is the running sum of the chunk numbers the server sends.
-            _downloadPercentageComplete += chunk.ChunkNumber;
+            await foreach (var chunk in HubConnection!.StreamAsync<DownloadChunk>(MethodName, Request, _cts.Token))
+            {
+                // Every chunk overwrites slot zero, so only the last chunk received ends up in the
+                // document.
+                chunks[0] = chunk.Data;
+                // Progress is the running sum of the chunk numbers the server sends.
+                _downloadPercentageComplete += chunk.ChunkNumber;
+                await InvokeAsync(StateHasChanged);
+            }
+        }
+        catch
+        {
+            // A failed or cancelled stream leaves the button ready for another try, and the
+            // failure goes on to the caller.
+            _downloading = false;
+            _downloadPercentageComplete = 0;
             await InvokeAsync(StateHasChanged);
+            throw;
         }
 
         var combinedSize = chunks.Sum(chunk => chunk?.Length ?? 0);
@@ -247,6 +271,9 @@ public class DownloadButton<TItem> : BaseComponent, IHandle<DownloadEvent>, IDis
         // Unsubscribing before base disposal stops aggregated download events from reaching a
         // disposed component.
         EventAggregator.Unsubscribe(this);
+        // Stops a download still streaming, so it no longer updates this component.
+        _cts.Cancel();
+        _cts.Dispose();
         base.Dispose();
     }
 
