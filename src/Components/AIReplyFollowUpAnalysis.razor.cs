@@ -53,7 +53,7 @@ public class AIReplyFollowUpAnalysis : ComponentBase
         __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) =>
         {
             __builder2.OpenComponent<Panel>(2);
-            __builder2.AddAttribute(3, "Key", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsePanelAnalysisKey));
+            __builder2.AddAttribute(3, "Key", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsePanelAnalysisKey));
             __builder2.AddAttribute(4, "HeaderTemplate", (RenderFragment)((__builder3) =>
             {
                 __builder3.OpenElement(5, "div");
@@ -76,9 +76,9 @@ public class AIReplyFollowUpAnalysis : ComponentBase
                 __builder3.OpenComponent<AntList<KeyValuePair<string, int>>>(16);
                 // Sorted by category name so the list order does not depend on the dictionary's
                 // enumeration order.
-                __builder3.AddAttribute(17, "DataSource", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<IEnumerable<KeyValuePair<string, int>>>(Analysis.IndividualCategoryScores.OrderBy(score => score.Key)));
-                __builder3.AddAttribute(18, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("small"));
-                __builder3.AddAttribute(19, "Bordered", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                __builder3.AddAttribute(17, "DataSource", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<IEnumerable<KeyValuePair<string, int>>>(Analysis.IndividualCategoryScores.OrderBy(score => score.Key)));
+                __builder3.AddAttribute(18, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("small"));
+                __builder3.AddAttribute(19, "Bordered", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                 __builder3.AddAttribute(20, "Header", (RenderFragment)((__builder4) =>
                 {
                     __builder4.OpenElement(21, "div");
@@ -148,7 +148,7 @@ public class AIReplyFollowUpAnalysis : ComponentBase
                     __builder3.OpenComponent<Alert>(50);
                     // Alert type follows the same priority as the header verdict; change both
                     // together.
-                    __builder3.AddAttribute(51, "Type", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Analysis.ShouldFollowUp ? "error" : Analysis.ShouldGetFlagged ? "warning" : "success"));
+                    __builder3.AddAttribute(51, "Type", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Analysis.ShouldFollowUp ? "error" : Analysis.ShouldGetFlagged ? "warning" : "success"));
                     __builder3.AddAttribute(52, "ChildContent", (RenderFragment)((__builder4) =>
                     {
                         __builder4.AddContent(53, Analysis.Reason);

@@ -20,7 +20,7 @@ public class AdminDetailsToggle : BaseComponent {
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder) {
         __builder.OpenComponent<AdminOnlyFeature>(0);
-        __builder.AddAttribute(1, "AlwaysShow", (object?)true);
+        __builder.AddAttribute(1, "AlwaysShow", true);
         __builder.AddAttribute(2, "ChildContent", (RenderFragment)((__builder2) => {
             __builder2.OpenElement(3, "div");
             __builder2.AddAttribute(4, "class", "flex items-center gap-2 cr-text-secondary font-semibold text-sm leading-none");
@@ -28,7 +28,7 @@ public class AdminDetailsToggle : BaseComponent {
             __builder2.OpenComponent<Switch>(6);
             __builder2.AddAttribute(7, "Class", RuntimeHelpers.TypeCheck<string>(".admin-details-toggle".ToClassName()));
             __builder2.AddAttribute(8, "Checked", RuntimeHelpers.TypeCheck<bool>(DisplayAdminDetails));
-            __builder2.AddAttribute(9, "OnChange", RuntimeHelpers.TypeCheck<EventCallback<bool>>(EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(HandelOnChange))));
+            __builder2.AddAttribute(9, "OnChange", RuntimeHelpers.TypeCheck<EventCallback<bool>>(EventCallback.Factory.Create<bool>(this, HandelOnChange)));
             __builder2.CloseComponent();
             __builder2.CloseElement();
         }));

@@ -79,18 +79,18 @@ public class AsyncComponentWrapper<TState> : ComponentBase
             #region Normal template __builder
             __builder.OpenElement(0, "div");
             __builder.OpenComponent<ErrorRobot>(1);
-            __builder.AddAttribute(2, "ErrorMessage", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_error));
-            __builder.AddAttribute(3, "AdditionalClasses", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(GlobalHelpers.ShownWhen(_error != null)));
+            __builder.AddAttribute(2, "ErrorMessage", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_error));
+            __builder.AddAttribute(3, "AdditionalClasses", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(GlobalHelpers.ShownWhen(_error != null)));
             __builder.CloseComponent();
             __builder.AddMarkupContent(4, "\n        ");
             __builder.OpenComponent<CenteredContent>(5);
             // The spinner's condition excludes the error case, so it is never shown together with
             // the ErrorRobot.
-            __builder.AddAttribute(6, "AdditionalClasses", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(GlobalHelpers.ShownWhen(_state is null && _error is null)));
+            __builder.AddAttribute(6, "AdditionalClasses", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(GlobalHelpers.ShownWhen(_state is null && _error is null)));
             __builder.AddAttribute(7, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.OpenComponent<AntDesign.Spin>(8);
-                __builder2.AddAttribute(9, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("large"));
+                __builder2.AddAttribute(9, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("large"));
                 __builder2.CloseComponent();
             }
             ));
@@ -115,7 +115,7 @@ public class AsyncComponentWrapper<TState> : ComponentBase
                 #region Render ErrorRobot when _error isn't null
 
                 __builder.OpenComponent<ErrorRobot>(14);
-                __builder.AddAttribute(15, "ErrorMessage", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_error));
+                __builder.AddAttribute(15, "ErrorMessage", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_error));
                 __builder.CloseComponent();
 
                 #endregion
@@ -128,7 +128,7 @@ public class AsyncComponentWrapper<TState> : ComponentBase
                 __builder.AddAttribute(17, "ChildContent", (RenderFragment)((__builder2) =>
                     {
                         __builder2.OpenComponent<AntDesign.Spin>(18);
-                        __builder2.AddAttribute(19, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("large"));
+                        __builder2.AddAttribute(19, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("large"));
                         __builder2.CloseComponent();
                     }
                 ));

@@ -23,16 +23,16 @@ public class Avatar : ComponentBase
     {
         #region Conventional Template __builder
         __builder.OpenComponent<Tooltip>(0);
-        __builder.AddAttribute(1, "Placement", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AntDesign.Placement>(AntDesign.Placement.BottomLeft));
+        __builder.AddAttribute(1, "Placement", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AntDesign.Placement>(AntDesign.Placement.BottomLeft));
         // Disabled for participants, so only the AI avatar shows a greeting.
-        __builder.AddAttribute(2, "Disabled", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!IsAi));
+        __builder.AddAttribute(2, "Disabled", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!IsAi));
         __builder.AddAttribute(3, "TitleTemplate", (RenderFragment)((__builder2) =>
         {
             __builder2.OpenElement(4, "div");
             __builder2.AddAttribute(5, "class", "flex items-center gap-x-1.5");
             __builder2.OpenComponent<Icon>(6);
-            __builder2.AddAttribute(7, "Name", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("wand-magic-sparkles"));
-            __builder2.AddAttribute(8, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("sm"));
+            __builder2.AddAttribute(7, "Name", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("wand-magic-sparkles"));
+            __builder2.AddAttribute(8, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("sm"));
             __builder2.CloseComponent();
             __builder2.AddMarkupContent(9, "\n            ");
             __builder2.OpenElement(10, "span");
@@ -57,17 +57,17 @@ public class Avatar : ComponentBase
             if(IsAi)
             {
                 __builder2.OpenComponent<EngageLogo>(16);
-                __builder2.AddAttribute(17, "AdditionalClasses", (object?)"h-6 ml-1");
-                __builder2.AddAttribute(18, "UseStandalone", (object?)true);
+                __builder2.AddAttribute(17, "AdditionalClasses", "h-6 ml-1");
+                __builder2.AddAttribute(18, "UseStandalone", true);
                 __builder2.CloseComponent();
             }
             else
             {
                 __builder2.OpenComponent<Icon>(19);
-                __builder2.AddAttribute(20, "Name", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("user"));
-                __builder2.AddAttribute(21, "Package", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("fad"));
-                __builder2.AddAttribute(22, "AdditionalClasses", (object)"cr-text-primary text-xs sm:text-sm");
-                __builder2.AddAttribute(23, "style", (object)"--fa-secondary-opacity:0.6;");
+                __builder2.AddAttribute(20, "Name", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("user"));
+                __builder2.AddAttribute(21, "Package", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("fad"));
+                __builder2.AddAttribute(22, "AdditionalClasses", "cr-text-primary text-xs sm:text-sm");
+                __builder2.AddAttribute(23, "style", "--fa-secondary-opacity:0.6;");
                 __builder2.CloseComponent();
             }
             __builder2.CloseElement();

@@ -58,7 +58,7 @@ public class ChatBubble : ComponentBase
         if (ShowTail)
         {
             __builder.OpenComponent<Avatar>(2);
-            __builder.AddAttribute(3, "IsAi", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(IsAi));
+            __builder.AddAttribute(3, "IsAi", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(IsAi));
             __builder.CloseComponent();
         }
         __builder.OpenElement(4, "div");

@@ -42,16 +42,16 @@ public class CopyableTag : BaseComponent
         #region Conventional Template __builder
         __builder.OpenComponent<CopyToClipboard>(0);
         // The copied value is always Text, never DisplayText or Label.
-        __builder.AddAttribute(1, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Text));
-        __builder.AddAttribute(2, "AdditionalClasses", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(AdditionalClasses));
+        __builder.AddAttribute(1, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Text));
+        __builder.AddAttribute(2, "AdditionalClasses", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(AdditionalClasses));
         __builder.AddAttribute(3, "ChildContent", (RenderFragment)((__builder2) =>
         {
             __builder2.OpenComponent<AntDesign.Tag>(4);
-            __builder2.AddAttribute(5, "Closable", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Closable));
+            __builder2.AddAttribute(5, "Closable", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Closable));
             // The parameterless OnClose is adapted to the tag's MouseEventArgs callback; the event
             // args are dropped.
-            __builder2.AddAttribute(6, "OnClose", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object?)this, OnClose)));
-            __builder2.AddAttribute(7, "Class", (object?)"inline-flex items-center justify-between hover:cr-text-primary-hover cursor-pointer");
+            __builder2.AddAttribute(6, "OnClose", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnClose)));
+            __builder2.AddAttribute(7, "Class", "inline-flex items-center justify-between hover:cr-text-primary-hover cursor-pointer");
             __builder2.AddAttribute(8, "ChildContent", (RenderFragment)((__builder3) =>
             {
                 // Only null hides the label; an empty string still renders the colon.
@@ -74,8 +74,8 @@ public class CopyableTag : BaseComponent
                 if (ShowCopyIcon)
                 {
                     __builder3.OpenComponent<Icon>(16);
-                    __builder3.AddAttribute(17, "Name", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("copy"));
-                    __builder3.AddAttribute(18, "AdditionalClasses", (object)"ml-2 mb-px");
+                    __builder3.AddAttribute(17, "Name", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("copy"));
+                    __builder3.AddAttribute(18, "AdditionalClasses", "ml-2 mb-px");
                     __builder3.CloseComponent();
                 }
             }

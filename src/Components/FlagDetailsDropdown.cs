@@ -141,7 +141,7 @@ public class FlagDetailsDropdown : BaseComponent
                     __builder2.AddAttribute(18, "Disabled", _isLoading);
                     // Closing only asks the parent to change IsVisible; the chosen reason and
                     // details are kept for the next opening.
-                    __builder2.AddAttribute(19, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Func<Task>)(CloseDetailsComponent)));
+                    __builder2.AddAttribute(19, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseDetailsComponent));
                     __builder2.AddAttribute(20, "class", FlaggedMessageSelectors.FlagMessageDetailsCloseButton(Model.MessageV2Id).ToClassName());
                     __builder2.AddAttribute(21, "ChildContent", (RenderFragment)((__builder3) => {
                         __builder3.OpenComponent<Icon>(22);
@@ -202,7 +202,7 @@ public class FlagDetailsDropdown : BaseComponent
             // Details are capped at the configured maximum message length.
             __builder.AddAttribute(56, "MaxLength", Configuration.GetMaxMessageCharacterLimit());
             __builder.AddAttribute(57, "Value", _reasonDetails);
-            __builder.AddAttribute(58, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(__value => _reasonDetails = __value)));
+            __builder.AddAttribute(58, "ValueChanged", EventCallback.Factory.Create<string>(this, __value => _reasonDetails = __value));
             __builder.AddAttribute(59, "ValueExpression", (Expression<Func<string>>)(() => _reasonDetails));
             __builder.CloseComponent();
             __builder.CloseElement();

@@ -15,12 +15,12 @@ public class PreviewSessionDoneAlert : ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<AntDesign.Alert>(0);
-        __builder.AddAttribute(1, "Type", (object)(AlertType));
+        __builder.AddAttribute(1, "Type", AlertType);
         // The class name from ToClassName comes first so tests can select the alert; extra classes
         // are appended after a space, and a null value leaves only a trailing space.
-        __builder.AddAttribute(2, "Class", (object)(SelectorsExtensions.ToClassName(".preview-complete-alert") + " " + AdditionalClasses));
-        __builder.AddAttribute(3, "Style", (object)"margin-top:2rem");
-        __builder.AddAttribute(4, "ShowIcon", (object)(((bool?)true)));
+        __builder.AddAttribute(2, "Class", SelectorsExtensions.ToClassName(".preview-complete-alert") + " " + AdditionalClasses);
+        __builder.AddAttribute(3, "Style", "margin-top:2rem");
+        __builder.AddAttribute(4, "ShowIcon", true);
         __builder.AddAttribute(5, "MessageTemplate", (RenderFragment)((__builder2) =>
         {
             __builder2.OpenElement(6, "div");
@@ -30,9 +30,9 @@ public class PreviewSessionDoneAlert : ComponentBase
             __builder2.CloseElement();
             __builder2.AddMarkupContent(10, "\n            ");
             __builder2.OpenComponent<AntDesign.Button>(11);
-            __builder2.AddAttribute(12, "Type", (object)("default"));
-            __builder2.AddAttribute(13, "OnClick", (object)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnClick)));
-            __builder2.AddAttribute(14, "Class", (object)("sm:self-end " + SelectorsExtensions.ToClassName(".start-new-preview-session-button")));
+            __builder2.AddAttribute(12, "Type", "default");
+            __builder2.AddAttribute(13, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnClick));
+            __builder2.AddAttribute(14, "Class", "sm:self-end " + SelectorsExtensions.ToClassName(".start-new-preview-session-button"));
             __builder2.AddAttribute(15, "ChildContent", (RenderFragment)((__builder3) =>
             {
                 __builder3.AddMarkupContent(16, "<span>New Preview</span>");

@@ -51,17 +51,17 @@ public class ResponsivePagination : ComponentBase
     private RenderFragment Pagination(string classes, bool? lessItems, bool? sizeChanger) => (__builder2) =>
     {
         __builder2.OpenComponent<AntDesign.Pagination>(3);
-        __builder2.AddAttribute(4, "PageSize", (object)(PageSize));
-        __builder2.AddAttribute(5, "Current", (object)(Page));
-        __builder2.AddAttribute(6, "Class", (object)("justify-end mt-3 " + classes));
-        __builder2.AddAttribute(7, "OnChange", (object)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.PaginationEventArgs>(this, HandlePageChange)));
-        __builder2.AddAttribute(8, "Total", (object)(Total));
-        __builder2.AddAttribute(9, "ShowSizeChanger", (object)(sizeChanger ?? HasSizeChanger));
-        __builder2.AddAttribute(10, "ShowLessItems", (object)(lessItems ?? HasLessItem));
-        __builder2.AddAttribute(11, "Size", (object)(DesignSize));
+        __builder2.AddAttribute(4, "PageSize", PageSize);
+        __builder2.AddAttribute(5, "Current", Page);
+        __builder2.AddAttribute(6, "Class", "justify-end mt-3 " + classes);
+        __builder2.AddAttribute(7, "OnChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.PaginationEventArgs>(this, HandlePageChange));
+        __builder2.AddAttribute(8, "Total", Total);
+        __builder2.AddAttribute(9, "ShowSizeChanger", sizeChanger ?? HasSizeChanger);
+        __builder2.AddAttribute(10, "ShowLessItems", lessItems ?? HasLessItem);
+        __builder2.AddAttribute(11, "Size", DesignSize);
         // With Total 20 and PageSize 20 the control hides; with PageSize 0 it hides whenever Total
         // is zero or negative.
-        __builder2.AddAttribute(12, "HideOnSinglePage", (object)((Total <= PageSize)));
+        __builder2.AddAttribute(12, "HideOnSinglePage", Total <= PageSize);
         __builder2.CloseComponent();
     };
 

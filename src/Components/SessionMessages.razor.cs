@@ -34,13 +34,13 @@ public class SessionMessages : BaseComponent
             if (SpeechModeEnabled)
             {
                 __builder.OpenComponent<SharedFrontend.Components.Speech.MessageWithSpeechSupport>(3);
-                __builder.AddAttribute(4, "Model", (object)(v));
-                __builder.AddAttribute(5, "AdditionalClasses", (object)(GetMessageClass(v, Messages.Count - 1)));
-                __builder.AddAttribute(6, "SessionId", (object)(SessionId));
-                __builder.AddAttribute(7, "OnReply", (object)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ReplyRequest>(this, OnReply)));
-                __builder.AddAttribute(8, "CachedReply", (object?)(CachedReply));
-                __builder.AddAttribute(9, "UseLocalSpeechService", (object)(UseLocalSpeechService));
-                __builder.AddAttribute(10, "IsSessionPausedChanged", (object)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, IsSessionPausedChanged)));
+                __builder.AddAttribute(4, "Model", v);
+                __builder.AddAttribute(5, "AdditionalClasses", GetMessageClass(v, Messages.Count - 1));
+                __builder.AddAttribute(6, "SessionId", SessionId);
+                __builder.AddAttribute(7, "OnReply", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ReplyRequest>(this, OnReply));
+                __builder.AddAttribute(8, "CachedReply", CachedReply);
+                __builder.AddAttribute(9, "UseLocalSpeechService", UseLocalSpeechService);
+                __builder.AddAttribute(10, "IsSessionPausedChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, IsSessionPausedChanged));
                 // Keeps a reference to the speech child so the parent can reach it; it is only
                 // assigned while speech mode renders the last message.
                 __builder.AddComponentReferenceCapture(11, __value => { MessageWithSpeechSupport = (SharedFrontend.Components.Speech.MessageWithSpeechSupport)__value; }
@@ -50,23 +50,23 @@ public class SessionMessages : BaseComponent
             else
             {
                 __builder.OpenComponent<MessageWithInput>(12);
-                __builder.AddAttribute(13, "Model", (object)(v));
-                __builder.AddAttribute(14, "AdditionalClasses", (object)(GetMessageClass(v, Messages.Count - 1)));
-                __builder.AddAttribute(15, "OnReply", (object)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ReplyRequest>(this, OnReply)));
-                __builder.AddAttribute(16, "OnClarify", (object)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ClarifyRequest>(this, OnClarify)));
-                __builder.AddAttribute(17, "CachedReply", (object?)(CachedReply));
-                __builder.AddAttribute(18, "CachedClarify", (object?)(CachedClarify));
-                __builder.AddAttribute(19, "HasError", (object)(HasError));
-                __builder.AddAttribute(20, "NeedsRegeneration", (object)(NeedsRegeneration));
+                __builder.AddAttribute(13, "Model", v);
+                __builder.AddAttribute(14, "AdditionalClasses", GetMessageClass(v, Messages.Count - 1));
+                __builder.AddAttribute(15, "OnReply", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ReplyRequest>(this, OnReply));
+                __builder.AddAttribute(16, "OnClarify", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ClarifyRequest>(this, OnClarify));
+                __builder.AddAttribute(17, "CachedReply", CachedReply);
+                __builder.AddAttribute(18, "CachedClarify", CachedClarify);
+                __builder.AddAttribute(19, "HasError", HasError);
+                __builder.AddAttribute(20, "NeedsRegeneration", NeedsRegeneration);
                 // Simulated responses and an edited initial prompt both make the reply box
                 // read-only.
-                __builder.AddAttribute(21, "DisableInput", (object)(ResponseMode == "Simulated" || IsEditedInitialPrompt));
+                __builder.AddAttribute(21, "DisableInput", ResponseMode == "Simulated" || IsEditedInitialPrompt);
                 // Once the interview has started the reply button stays visible only when a
                 // redirect URL is set.
-                __builder.AddAttribute(22, "HideReplyButton", (object)(InterviewStatus != InterviewStatus.NotStarted && RedirectUrl is null));
+                __builder.AddAttribute(22, "HideReplyButton", InterviewStatus != InterviewStatus.NotStarted && RedirectUrl is null);
                 // Clarify is offered only when no response mode is set.
-                __builder.AddAttribute(23, "HideClarifyButton", (object)(!(ResponseMode == null)));
-                __builder.AddAttribute(24, "AutoFocus", (object)(AutoFocusInput));
+                __builder.AddAttribute(23, "HideClarifyButton", ResponseMode != null);
+                __builder.AddAttribute(24, "AutoFocus", AutoFocusInput);
                 __builder.CloseComponent();
             }
         }
@@ -77,12 +77,12 @@ public class SessionMessages : BaseComponent
             __builder.OpenComponent<SharedFrontend.Components.LoadingMessage>(26);
             // Speech mode receives no partial streamed text, so the loading bubble stays empty
             // there.
-            __builder.AddAttribute(27, "PartialText", (object)(SpeechModeEnabled ? string.Empty : IncomingMessageText.ToString()));
-            __builder.AddAttribute(28, "HasError", (object)(HasError));
-            __builder.AddAttribute(29, "NeedsRegeneration", (object)(NeedsRegeneration));
+            __builder.AddAttribute(27, "PartialText", SpeechModeEnabled ? string.Empty : IncomingMessageText.ToString());
+            __builder.AddAttribute(28, "HasError", HasError);
+            __builder.AddAttribute(29, "NeedsRegeneration", NeedsRegeneration);
             // Last() is the same message as the one rendered above; the flag is true only for a
             // system message in Simulated mode.
-            __builder.AddAttribute(30, "IsResearcher", (object)(System.Linq.Enumerable.Last<Shared.ViewModels.Message.MessageV2ViewModel>((System.Collections.Generic.IEnumerable<Shared.ViewModels.Message.MessageV2ViewModel>)Messages).Sender == Shared.Enums.Sender.System && ResponseMode == "Simulated"));
+            __builder.AddAttribute(30, "IsResearcher", Messages.Last().Sender == Sender.System && ResponseMode == "Simulated");
             __builder.CloseComponent();
         }
         __builder.AddContent(31, EndContent);
@@ -173,17 +173,17 @@ public class SessionMessages : BaseComponent
         return (__builder2) =>
         {
             __builder2.OpenComponent<Message>(32);
-            __builder2.AddAttribute(33, "Model", (object?)message);
-            __builder2.AddAttribute(34, "AdditionalClasses", (object?)GetMessageClass(message, index));
-            __builder2.AddAttribute(35, "SystemInterviewMode", (object?)SystemInterviewMode);
+            __builder2.AddAttribute(33, "Model", message);
+            __builder2.AddAttribute(34, "AdditionalClasses", GetMessageClass(message, index));
+            __builder2.AddAttribute(35, "SystemInterviewMode", SystemInterviewMode);
             // Neighbour messages are passed by index, so index must match the message's position
             // in Messages.
-            __builder2.AddAttribute(36, "PreviousSystemMessage", (object?)Messages.GetPreviousSystemMessage(index));
-            __builder2.AddAttribute(37, "NextMessage", (object?)Messages.GetNextMessage(index));
-            __builder2.AddAttribute(38, "ShowTail", (object?)Messages.ShowTailForMessage(message, index, AppType.Participant, SystemMessageLoading));
+            __builder2.AddAttribute(36, "PreviousSystemMessage", Messages.GetPreviousSystemMessage(index));
+            __builder2.AddAttribute(37, "NextMessage", Messages.GetNextMessage(index));
+            __builder2.AddAttribute(38, "ShowTail", Messages.ShowTailForMessage(message, index, AppType.Participant, SystemMessageLoading));
             // Keying by message id lets Blazor keep each Message component when messages are
             // inserted or removed.
-            __builder2.SetKey((object?)(message.MessageV2Id));
+            __builder2.SetKey(message.MessageV2Id);
             __builder2.CloseComponent();
         };
     }
@@ -192,10 +192,10 @@ public class SessionMessages : BaseComponent
     => (__builder2) =>
     {
         __builder2.OpenComponent<AntDesign.Alert>(39);
-        __builder2.AddAttribute(40, "Class", (object?)"max-w-[calc(100%-48px)] sm:max-w-[70%]");
-        __builder2.AddAttribute(41, "Description", (object?)("Thanks, we've gathered the insights we needed! Moving on to the next part of the interview."));
-        __builder2.AddAttribute(42, "Type", (object?)("success"));
-        __builder2.AddAttribute(43, "ShowIcon", (object?)(((bool?)true)));
+        __builder2.AddAttribute(40, "Class", "max-w-[calc(100%-48px)] sm:max-w-[70%]");
+        __builder2.AddAttribute(41, "Description", "Thanks, we've gathered the insights we needed! Moving on to the next part of the interview.");
+        __builder2.AddAttribute(42, "Type", "success");
+        __builder2.AddAttribute(43, "ShowIcon", true);
         __builder2.CloseComponent();
     };
 }

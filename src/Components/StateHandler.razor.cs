@@ -18,7 +18,7 @@ public class StateHandler<TState> : ComponentBase
             __builder.AddContent(0, renderFragment);
         }
         __builder.OpenComponent<CascadingValue<StateHandler<TState>>>(1);
-        __builder.AddAttribute(2, "Value", (object)this);
+        __builder.AddAttribute(2, "Value", this);
         __builder.AddAttribute(3, "ChildContent", (RenderFragment)((__builder2) =>
         {
             __builder2.AddContent(4, ChildContent);

@@ -14,14 +14,14 @@ public class SuppressConfirmationModalOption : ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<AntDesign.Checkbox>(0);
-        __builder.AddAttribute(1, "Checked", (object)(_isChecked));
-        __builder.AddAttribute(2, "CheckedChanged", (object)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, async (bool value) =>
+        __builder.AddAttribute(1, "Checked", _isChecked);
+        __builder.AddAttribute(2, "CheckedChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, async (bool value) =>
         {
             _isChecked = value;
             // The stored value is written on every toggle, so unchecking also persists false.
             await UpdateLocalStorage();
-        })));
-        __builder.AddAttribute(3, "CheckedExpression", (object)((System.Linq.Expressions.Expression<Func<bool>>)(() => _isChecked)));
+        }));
+        __builder.AddAttribute(3, "CheckedExpression", (System.Linq.Expressions.Expression<Func<bool>>)(() => _isChecked));
         __builder.AddAttribute(4, "ChildContent", (RenderFragment)((__builder2) =>
         {
             __builder2.AddMarkupContent(5, "\n    Do not show this message again\n");
