@@ -28,7 +28,7 @@ public class AdminDetailsToggle : BaseComponent {
             __builder2.OpenComponent<Switch>(6);
             __builder2.AddAttribute(7, "Class", RuntimeHelpers.TypeCheck<string>(".admin-details-toggle".ToClassName()));
             __builder2.AddAttribute(8, "Checked", RuntimeHelpers.TypeCheck<bool>(DisplayAdminDetails));
-            __builder2.AddAttribute(9, "OnChange", RuntimeHelpers.TypeCheck<EventCallback<bool>>(EventCallback.Factory.Create<bool>(this, HandelOnChange)));
+            __builder2.AddAttribute(9, "OnChange", RuntimeHelpers.TypeCheck<EventCallback<bool>>(EventCallback.Factory.Create<bool>(this, HandleOnChange)));
             __builder2.CloseComponent();
             __builder2.CloseElement();
         }));
@@ -40,7 +40,7 @@ public class AdminDetailsToggle : BaseComponent {
     /// AdminDetailsToggleChangedEvent, and skips it when the value already matches, so reselecting
     /// the current state raises no event.
     /// </summary>
-    private async Task HandelOnChange(bool newValue) {
+    private async Task HandleOnChange(bool newValue) {
         if (DisplayAdminDetails != newValue) {
             await this.EventAggregator.PublishAsync(new AdminDetailsToggleChangedEvent {
                 IsEnabled = newValue,

@@ -116,10 +116,10 @@ public class DownloadButton<TItem> : BaseComponent, IHandle<DownloadEvent>, IDis
         // 2500 items give 3 slots and exactly 1000 give 2; zero items give no slots.
         var totalChunks = TotalItemCount == 0 ? 0 : TotalItemCount / 1000 + 1;
         var chunks = new byte[totalChunks][];
-        var (numGroupsOf100, _) = CalculateGroupsAndSize(TotalItemCount);
-        // numGroupsOf100 is total / 1000 + 1, so it is at least 1 and the division cannot be by
+        var (numberOfGroups, _) = CalculateGroupsAndSize(TotalItemCount);
+        // numberOfGroups is total / 1000 + 1, so it is at least 1 and the division cannot be by
         // zero; with 2500 items it is 3 and each chunk adds 33%.
-        var percentageIncreasePerChunk = 100 / numGroupsOf100;
+        var percentageIncreasePerChunk = 100 / numberOfGroups;
         try
         {
             await foreach (var chunk in HubConnection!.StreamAsync<DownloadChunk>(MethodName, Request, _cts.Token))
@@ -155,14 +155,14 @@ public class DownloadButton<TItem> : BaseComponent, IHandle<DownloadEvent>, IDis
         var combinedSize = chunks.Sum(chunk => chunk?.Length ?? 0);
         var combinedArray = new byte[combinedSize];
         var offset = 0;
-        foreach (var add in chunks)
+        foreach (var chunk in chunks)
         {
             // Null slots are skipped so the remaining chunks stay in chunk-number order with no
             // gaps.
-            if (add == null) continue;
+            if (chunk == null) continue;
 
-            Buffer.BlockCopy(add, 0, combinedArray, offset, add.Length);
-            offset += add.Length;
+            Buffer.BlockCopy(chunk, 0, combinedArray, offset, chunk.Length);
+            offset += chunk.Length;
         }
 
         // The stream reference is disposed when the method returns, after the JavaScript save call
@@ -213,12 +213,12 @@ public class DownloadButton<TItem> : BaseComponent, IHandle<DownloadEvent>, IDis
         var combinedSize = chunks.Sum(chunk => chunk?.Length ?? 0);
         var combinedArray = new byte[combinedSize];
         var offset = 0;
-        foreach (var add in chunks)
+        foreach (var chunk in chunks)
         {
-            if (add == null) continue;
+            if (chunk == null) continue;
 
-            Buffer.BlockCopy(add, 0, combinedArray, offset, add.Length);
-            offset += add.Length;
+            Buffer.BlockCopy(chunk, 0, combinedArray, offset, chunk.Length);
+            offset += chunk.Length;
         }
 
         using var streamRef = new DotNetStreamReference(new MemoryStream(combinedArray));

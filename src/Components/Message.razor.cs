@@ -81,13 +81,13 @@ public partial class Message
     /// </summary>
     private bool ShouldShowOptions()
     {
-        bool thisMessageIsParticipantWithMOptions = Model.Sender == Sender.Participant
+        bool thisMessageIsParticipantWithOptions = Model.Sender == Sender.Participant
                    && Model.Options.Any();
-        bool thisMessageIsSystemWithMOptions = Model.Sender == Sender.System
+        bool thisMessageIsSystemWithOptions = Model.Sender == Sender.System
                                                  && Model.Options.Any();
-        bool nextMessageIsParticipantWithMOptions = NextMessage?.Sender == Sender.Participant
+        bool nextMessageIsParticipantWithOptions = NextMessage?.Sender == Sender.Participant
                     && NextMessage.Options.Any();
         
-        return thisMessageIsParticipantWithMOptions || (thisMessageIsSystemWithMOptions && nextMessageIsParticipantWithMOptions == false);
+        return thisMessageIsParticipantWithOptions || (thisMessageIsSystemWithOptions && nextMessageIsParticipantWithOptions == false);
     }
 }

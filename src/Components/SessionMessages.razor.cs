@@ -19,23 +19,22 @@ public class SessionMessages : BaseComponent
     {
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "class", "flex flex-col gap-y-1 scroll-smooth");
-        MessageV2ViewModel v;
         // Messages must hold at least one item: the last element is read unconditionally below, so
         // an empty list throws.
         for (var i = 0; i < Messages.Count - 1; i++)
         {
             __builder.AddContent(2, RenderMessage(Messages[i], i));
         }
-        v = Messages[Messages.Count - 1];
+        var lastMessage = Messages[Messages.Count - 1];
         // && binds tighter than ||, so a last message containing the end-of-interview text gets
         // the input even while a system message is loading or DisplayLastWithInput is false.
-        if (v.Sender == Sender.System && !SystemMessageLoading && DisplayLastWithInput || v.Text.Contains("Thanks, we've gathered the insights we needed! Moving on to the next part of the interview."))
+        if (lastMessage.Sender == Sender.System && !SystemMessageLoading && DisplayLastWithInput || lastMessage.Text.Contains("Thanks, we've gathered the insights we needed! Moving on to the next part of the interview."))
         {
             if (SpeechModeEnabled)
             {
                 __builder.OpenComponent<SharedFrontend.Components.Speech.MessageWithSpeechSupport>(3);
-                __builder.AddAttribute(4, "Model", v);
-                __builder.AddAttribute(5, "AdditionalClasses", GetMessageClass(v, Messages.Count - 1));
+                __builder.AddAttribute(4, "Model", lastMessage);
+                __builder.AddAttribute(5, "AdditionalClasses", GetMessageClass(lastMessage, Messages.Count - 1));
                 __builder.AddAttribute(6, "SessionId", SessionId);
                 __builder.AddAttribute(7, "OnReply", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ReplyRequest>(this, OnReply));
                 __builder.AddAttribute(8, "CachedReply", CachedReply);
@@ -50,8 +49,8 @@ public class SessionMessages : BaseComponent
             else
             {
                 __builder.OpenComponent<MessageWithInput>(12);
-                __builder.AddAttribute(13, "Model", v);
-                __builder.AddAttribute(14, "AdditionalClasses", GetMessageClass(v, Messages.Count - 1));
+                __builder.AddAttribute(13, "Model", lastMessage);
+                __builder.AddAttribute(14, "AdditionalClasses", GetMessageClass(lastMessage, Messages.Count - 1));
                 __builder.AddAttribute(15, "OnReply", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ReplyRequest>(this, OnReply));
                 __builder.AddAttribute(16, "OnClarify", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Shared.API.Participant.Session.ClarifyRequest>(this, OnClarify));
                 __builder.AddAttribute(17, "CachedReply", CachedReply);
@@ -71,7 +70,7 @@ public class SessionMessages : BaseComponent
             }
         }
         else
-            __builder.AddContent(25, RenderMessage(v, Messages.Count - 1));
+            __builder.AddContent(25, RenderMessage(lastMessage, Messages.Count - 1));
         if (SystemMessageLoading)
         {
             __builder.OpenComponent<SharedFrontend.Components.LoadingMessage>(26);
