@@ -2,16 +2,10 @@ namespace SharedFrontend.Clients;
 
 public record FileUploadSettings
 {
-    private readonly long? maxBytesAllowedPerFile;
-
     /// <summary>
     /// Builds a fresh instance on every read; the limit is null.
     /// </summary>
     public static FileUploadSettings Default => new();
 
-    public long? MaxBytesAllowedPerFile
-    {
-        get => maxBytesAllowedPerFile;
-        init => maxBytesAllowedPerFile = value;
-    }
+    public long? MaxBytesAllowedPerFile { get; init; }
 }

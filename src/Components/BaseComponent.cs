@@ -204,7 +204,7 @@ public class BaseComponent : ComponentBase, IDisposable
                 using var _ = json;
                 // Accept both "Message" and "message" casing from the response body.
                 if (json!.RootElement.TryGetProperty("Message", out JsonElement messageElement) ||
-                    json.RootElement.TryGetProperty("Message".ToLower(), out messageElement))
+                    json.RootElement.TryGetProperty("message", out messageElement))
                 {
                     try
                     {

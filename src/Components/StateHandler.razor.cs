@@ -10,10 +10,9 @@ public class StateHandler<TState> : ComponentBase
 {
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
-        RenderFragment renderFragment;
         // A state with no registered fragment renders nothing, which is the case on first render
         // before children register.
-        if (_stateRenderFragments.TryGetValue(CurrentState, out renderFragment!))
+        if (_stateRenderFragments.TryGetValue(CurrentState, out var renderFragment))
         {
             __builder.AddContent(0, renderFragment);
         }

@@ -126,7 +126,7 @@ public abstract class BaseClient
 
     // Tries "Message" and then "message", since TryGetProperty matches names case-sensitively.
     if ((document.RootElement.TryGetProperty("Message", out var messageProperty)) ||
-        (document.RootElement.TryGetProperty("Message".ToLower(), out messageProperty)))
+        (document.RootElement.TryGetProperty("message", out messageProperty)))
     {
       return messageProperty.ValueKind == JsonValueKind.String ? messageProperty.GetString() : null;
     }

@@ -236,7 +236,7 @@ namespace SharedFrontend.Components.Speech
         {
             if (_audioRecorder != null)
             {
-                AudioCaptureViewModel data = await _audioRecorder.InvokeAsync<AudioCaptureViewModel>("replayAudio");
+                await _audioRecorder.InvokeAsync<AudioCaptureViewModel>("replayAudio");
             }
         }
 
