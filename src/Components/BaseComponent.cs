@@ -15,6 +15,7 @@ using System.Text.Json;
 using System.Web;
 using MoreLinq.Extensions;
 using Shared.Constants;
+using SharedFrontend.Constants;
 using SharedFrontend.Events;
 using SharedFrontend.Extensions;
 using Shared.Extensions;
@@ -313,7 +314,7 @@ public class BaseComponent : ComponentBase, IDisposable
         }
     }
 
-    public async Task<string?> DisplayNotification(string message, string? description = null, double duration = 7, NotificationType type = NotificationType.Info, Action<string>? action = null, string? key = null)
+    public async Task<string?> DisplayNotification(string message, string? description = null, double duration = AntDesignConstants.NotificationDuration, NotificationType type = NotificationType.Info, Action<string>? action = null, string? key = null)
     {
         // Placement is always bottom right. Duration is in seconds.
         return await NotificationService.Display(message, description, duration, NotificationPlacement.BottomRight, type, action, key: key);

@@ -1,11 +1,12 @@
 using AntDesign;
+using SharedFrontend.Constants;
 
 namespace SharedFrontend.Extensions;
 
 public static class NotificationExtensions
 {
   public static async Task<string> Display(this NotificationService notification
-    , string message, string? description = null, double duration = 7
+    , string message, string? description = null, double duration = AntDesignConstants.NotificationDuration
     , NotificationPlacement placement = NotificationPlacement.BottomRight
     , NotificationType type = NotificationType.None, Action<string>? clickAction = null, Action<string>? closeAction = null,
     string? key = null)
@@ -21,7 +22,7 @@ public static class NotificationExtensions
   private static NotificationConfig GetConfig(
     string message,
     string? description = null,
-    double duration = 7,
+    double duration = AntDesignConstants.NotificationDuration,
     NotificationPlacement placement = NotificationPlacement.BottomRight,
     NotificationType type = NotificationType.None,
     Action<string>? clickAction = null,

@@ -8,6 +8,7 @@ using Shared.API.Participant.Session.ResponseBlocks;
 using Shared.Constants;
 using Shared.Extensions;
 using System.Text.Json;
+using SharedFrontend.Constants;
 using SharedFrontend.Events;
 using SharedFrontend.Extensions;
 
@@ -195,7 +196,7 @@ public abstract class BaseClient
   /// <summary>
   /// Displays a notification to the user in the bottom right corner of the screen.
   /// </summary>
-  private async Task<string> DisplayNotification(string message, string? description = null, double duration = 7,
+  private async Task<string> DisplayNotification(string message, string? description = null, double duration = AntDesignConstants.NotificationDuration,
     NotificationType type = NotificationType.Info, Action<string>? action = null, string? key = null)
   {
     return await _antNotificationService.Display(message, description, duration, NotificationPlacement.BottomRight,
