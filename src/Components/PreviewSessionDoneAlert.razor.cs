@@ -18,7 +18,7 @@ public class PreviewSessionDoneAlert : ComponentBase
         __builder.AddAttribute(1, "Type", AlertType);
         // The class name from ToClassName comes first so tests can select the alert; extra classes
         // are appended after a space, and a null value leaves only a trailing space.
-        __builder.AddAttribute(2, "Class", SelectorsExtensions.ToClassName(".preview-complete-alert") + " " + AdditionalClasses);
+        __builder.AddAttribute(2, "Class", ".preview-complete-alert".ToClassName() + " " + AdditionalClasses);
         __builder.AddAttribute(3, "Style", "margin-top:2rem");
         __builder.AddAttribute(4, "ShowIcon", true);
         __builder.AddAttribute(5, "MessageTemplate", (RenderFragment)((__builder2) =>
@@ -32,7 +32,7 @@ public class PreviewSessionDoneAlert : ComponentBase
             __builder2.OpenComponent<AntDesign.Button>(11);
             __builder2.AddAttribute(12, "Type", "default");
             __builder2.AddAttribute(13, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnClick));
-            __builder2.AddAttribute(14, "Class", "sm:self-end " + SelectorsExtensions.ToClassName(".start-new-preview-session-button"));
+            __builder2.AddAttribute(14, "Class", "sm:self-end " + ".start-new-preview-session-button".ToClassName());
             __builder2.AddAttribute(15, "ChildContent", (RenderFragment)((__builder3) =>
             {
                 __builder3.AddMarkupContent(16, "<span>New Preview</span>");
