@@ -23,10 +23,9 @@ public class AIReplyFollowUpAnalysis : ComponentBase
 
     /// <summary>
     /// Follow-up takes priority over flagged, and flagged over accepted, so a reply that is both
-    /// follow-up and flagged reads "Follow-Up Required". Item1 is the label and Item2 the text
-    /// colour class.
+    /// follow-up and flagged reads "Follow-Up Required".
     /// </summary>
-    private (string, string) FollowUpRequiredDisplay => Analysis.ShouldFollowUp
+    private (string Text, string TextColorClass) FollowUpRequiredDisplay => Analysis.ShouldFollowUp
         ? ("Follow-Up Required", "cr-text-danger-active")
         : Analysis.ShouldGetFlagged
             ? ("Response Flagged", "cr-text-warning-active")
@@ -57,9 +56,9 @@ public class AIReplyFollowUpAnalysis : ComponentBase
             __builder2.AddAttribute(4, "HeaderTemplate", (RenderFragment)((__builder3) =>
             {
                 __builder3.OpenElement(5, "div");
-                __builder3.AddAttribute(6, "class", "flex items-center gap-x-8 justify-between " + FollowUpRequiredDisplay.Item2);
+                __builder3.AddAttribute(6, "class", "flex items-center gap-x-8 justify-between " + FollowUpRequiredDisplay.TextColorClass);
                 __builder3.OpenElement(7, "span");
-                __builder3.AddContent(8, FollowUpRequiredDisplay.Item1);
+                __builder3.AddContent(8, FollowUpRequiredDisplay.Text);
                 __builder3.CloseElement();
                 __builder3.AddMarkupContent(9, "\n                ");
                 __builder3.OpenElement(10, "span");
