@@ -304,10 +304,7 @@ public class MessageWithSpeechSupport : BaseComponent, IAsyncDisposable
     {
         try
         {
-            var autoSubmitFromLocalStorage =
-                await LocalStorage.GetItemOrDefaultAsync("autoSubmitForSpeechFeature", false);
-
-            _autoSubmit = autoSubmitFromLocalStorage;
+            _autoSubmit = await LocalStorage.GetItemOrDefaultAsync("autoSubmitForSpeechFeature", false);
         }
         catch (Exception ex)
         {
