@@ -12,7 +12,7 @@ namespace SharedFrontend.Components;
 
 /// <summary>
 ///     <para>
-///         A customizable button to download a cvs file. The default style is a primary filled button.
+///         A customizable button to download a csv file. The default style is a primary filled button.
 ///         For customized style, use the ChildContent parameter to replace the entire button.
 ///     </para>
 /// </summary>
